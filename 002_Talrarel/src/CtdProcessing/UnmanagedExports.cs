@@ -22,6 +22,7 @@ namespace Talrarel.CtdProcessing
         /// Input arrays are sized by numberOfSamples and outputs by numberOfAllocatedBins. Outputs
         /// are written in place and only the first numberOfProcessedBins are meaningful.
         /// </summary>
+        [DllExport("ProcessCtdData")]
         public static int ProcessCtdData(int numberOfSamples, int numberOfAllocatedBins,
                                      double latitude, double altitude, double samplesPerSecond,
                                      [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] int[] sampleNumbers,

@@ -69,7 +69,7 @@ namespace Talrarel.Globals
                     isNextUpper = (chNext == Char.ToUpperInvariant(chNext));
                 }
 
-                if (i > 0 && isUpper && !isNextUpper)
+                if (i > 0 && i + 1 < text.Length && isUpper && !isNextUpper && !result.EndsWith(" "))
                 {
                     result += ' ';
                 }
