@@ -102,13 +102,14 @@ namespace DalreTia
             return domain;
         }
         /// <summary>
-        /// Builds the message but discards it, so first-chance exceptions leave no trace.
+        /// Writes each first-chance exception's stack trace with Trace.WriteLine.
         /// </summary>
         public static void AppDomainFirstChanceException(object sender, global::System.Runtime.ExceptionServices.FirstChanceExceptionEventArgs e)
         {
             var st = new System.Text.StringBuilder();
             st.AppendLine("AppDomainFirstChanceException - First Chance Exception");
             st.AppendLine(e.Exception.StackTrace);
+            global::System.Diagnostics.Trace.WriteLine(st.ToString());
         }
 
         // all plugins share the memory manager for allocations assigned to this AD
@@ -208,8 +209,8 @@ namespace DalreTia
         {
             if (_ad != null)
             {
-                // _ad is not cleared, so calling Stop twice unloads an already-unloaded domain.
                 AppDomain.Unload(_ad);
+                _ad = null;
             }
         }
 
@@ -219,11 +220,11 @@ namespace DalreTia
             object act, obj;
 
             typ = _assm.GetType(clrType);
-            // The arguments and return value here are fixed, and the method always returns false.
+            // The constructor and method arguments here are fixed.
             act = Activator.CreateInstance(typ, 0);
-            obj = typ.GetMethod(typeMethod).Invoke(typ, new object[] { 123 });
+            obj = typ.GetMethod(typeMethod).Invoke(act, new object[] { 123 });
 
-            return false;
+            return true;
         }
         public IntPtr GlueVisual(IntPtr handle, string name, int x, int y, int w, int h, string hosttype)
         {

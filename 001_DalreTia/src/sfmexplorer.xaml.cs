@@ -107,6 +107,10 @@ namespace DalreTia
         {
             InitializeComponent();
 
+            // to be used by calls that come in on a non-UI thread, the view model's start-up
+            // thread among them.
+            Execute.InitializeWithDispatcher();
+
             // The view model gets this control as its feedback target, so the events below can
             // only be hooked after it exists.
             _vm = new SfmVM(hosttype, this);
@@ -120,9 +124,6 @@ namespace DalreTia
             DpEndDate.DisplayDateEnd = _vm.EndDate;
             DpStartDate.DisplayDateStart = _vm.StartDate;
             DpStartDate.DisplayDateEnd = _vm.EndDate;
-
-            // to be used by calls that come in on a non-UI thread.
-            Execute.InitializeWithDispatcher();
 
             // events from vm
             _vm.AdornerRequiredEvent += OnAdornerRequired;
@@ -223,6 +224,21 @@ namespace DalreTia
             SendSelectedToHost(false);
         }
 
+        private void SearchBtn_Click(object sender, RoutedEventArgs e)
+        {
+            _vm.Search(QueryTB.Text);
+        }
+
+        private void AddFolder_Click(object sender, RoutedEventArgs e)
+        {
+            _vm.AddFolder();
+        }
+
+        private void NukeDB_Click(object sender, RoutedEventArgs e)
+        {
+            _vm.NukeDB();
+        }
+
         private void QueryTB_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             if (Key.Return == e.Key)
@@ -236,8 +252,6 @@ namespace DalreTia
 
         private void MainGrid_KeyUp(object sender, KeyEventArgs e)
         {
-            // This handler is wired to both KeyDown and KeyUp in XAML, so one press can fire an
-            // action twice.
             bool control = (ModifierKeys.Control & Keyboard.Modifiers) != 0;
 
             if(e.Key == Key.Left || e.Key == Key.Right)
@@ -352,7 +366,7 @@ namespace DalreTia
             var ci = new System.Globalization.CultureInfo(culture);
             // Unlike the thread culture above, the UI culture gets a fixed year/month/day short
             // date with '/' separators.
-            ci.DateTimeFormat.ShortDatePattern = "YYYY/MM/DD";
+            ci.DateTimeFormat.ShortDatePattern = "yyyy/MM/dd";
             ci.DateTimeFormat.DateSeparator = "/";
             System.Threading.Thread.CurrentThread.CurrentUICulture = ci;
         }
