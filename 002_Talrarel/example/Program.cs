@@ -30,7 +30,7 @@ namespace Talrarel.Example
                 columns[c] = rows.Select(r => double.Parse(r[c + 1], CultureInfo.InvariantCulture)).ToArray();
             }
 
-            // A native caller sizes the outputs itself; one bin per 0.3 dbar of samples is ample.
+            // A native caller sizes the outputs itself; one bin per sample is ample.
             int allocatedBins = rows.Length;
             double[] depth = new double[allocatedBins];
             double[] soundVelocity = new double[allocatedBins];
