@@ -274,8 +274,12 @@ namespace DalreTia
                     ParentWindow = handle
                 };
 
-                // _source keeps the HwndSource alive. Each call replaces it and the previous
-                // visual.
+                // _source keeps the HwndSource alive. Each call disposes the previous one, with its
+                // child window, and replaces it and the previous visual.
+                if (_source != null)
+                {
+                    _source.Dispose();
+                }
                 _source = new System.Windows.Interop.HwndSource(hwndParameters);
                 _source.RootVisual = v;
                 return _source.Handle;

@@ -49,5 +49,27 @@ namespace Talrarel.Tests
 
             Assert.DoesNotContain(conductivity, double.IsNaN);
         }
+
+        [Fact]
+        public void CastWhoseRecordingEndsRightAfterTheDeepestSample()
+        {
+            // Down to 3 dbar in samples 16 to 35, then one sample back at the surface, so the
+            // deepest sample is the second to last.
+            var cast = new TestCast(3, 0);
+            System.Array.Resize(ref cast.SampleNumbers, 36);
+            System.Array.Resize(ref cast.Conductivity, 36);
+            System.Array.Resize(ref cast.Temperature, 36);
+            System.Array.Resize(ref cast.Pressure, 36);
+            System.Array.Resize(ref cast.HousingTemperature, 36);
+            cast.SampleNumbers[35] = 36;
+            cast.Conductivity[35] = cast.Conductivity[0];
+            cast.Temperature[35] = cast.Temperature[0];
+            cast.Pressure[35] = cast.Pressure[0];
+            cast.HousingTemperature[35] = 20;
+            double[] dt, ut, conductivity, t, pressure;
+            Process(cast, out dt, out ut, out conductivity, out t, out pressure);
+
+            Assert.Equal(3.0, pressure[pressure.Length - 1], 6);
+        }
     }
 }

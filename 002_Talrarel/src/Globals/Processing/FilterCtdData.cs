@@ -67,7 +67,7 @@ namespace Talrarel.Globals.Processing
             }
 
             //low pass filter
-            for (int j = MaximumDepthSample + 1; j >= 1; j--)
+            for (int j = MaximumDepthSample - 1; j >= 1; j--)
             {
                 if (CorrectedPressure[j] < MinimumDepth || Double.IsNaN(Conductivity[j]))
                 {

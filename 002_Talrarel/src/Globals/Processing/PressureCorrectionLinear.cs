@@ -14,9 +14,9 @@ namespace Talrarel.Globals.Processing
             CorrectedPressure = new MatlabArray<double>(Pressure.Length);
 
             int Nscans = Pressure.Length;
-            // Slope per second across the cast, for example 0.2 dbar of drift over 100 samples at
-            // 5 Hz, that is 20 s, gives 0.01 dbar/s.
-            double dPdT = (P2 - P1) / (Nscans * dt);
+            // Slope per second across the cast, for example 0.2 dbar of drift over 101 samples at
+            // 5 Hz, that is 100 intervals or 20 s, gives 0.01 dbar/s.
+            double dPdT = (P2 - P1) / ((Nscans - 1) * dt);
             MaximumDepth = 0;
             MaxDepthSample = 0;
             dpdt = new MatlabArray<double>(Nscans);
