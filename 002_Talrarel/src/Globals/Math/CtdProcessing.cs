@@ -4,11 +4,11 @@ namespace Talrarel.Globals.Math
 {
     public static class SpeedOfSound
     {
-        public static double GetSvelInMetersPerSecond(double salinityInPss78, double temperatureInCelsius, double pressureInDecibards)
+        public static double GetSvelInMetersPerSecond(double salinityInPss78, double temperatureInCelsius, double pressureInDecibars)
         {
             // Multiplying by 1.00024 converts ITS-90 temperature to the IPTS-68 scale the
             // polynomial expects.
-            return SVEL(salinityInPss78, temperatureInCelsius * 1.00024, pressureInDecibards);
+            return SVEL(salinityInPss78, temperatureInCelsius * 1.00024, pressureInDecibars);
         }
 
         /// <summary>
