@@ -57,8 +57,6 @@ namespace Talrarel.Globals.Math
         {
             // Subroutine Sal78
             double tCND = CND;
-            double tT = T;
-            double tP = P;
 
             double S = 0;
             // Divides by the conductivity of standard seawater (S=35, 15 °C) in µS/cm to get the
@@ -75,12 +73,12 @@ namespace Talrarel.Globals.Math
             {
                 return S;
             }
-            double C1 = tT - 15.0;
+            double C1 = T - 15.0;
             double X = tCND;
             //This x value could imply missing pressures and an invalid answer
             //  in this case, the pressure should be kept in bars.
 
-            double RT = X / (RT35(tT) * (1 + C(tP) / (B(tT) + A(tT) * X))); //CONVERT X to XP
+            double RT = X / (RT35(T) * (1 + C(P) / (B(T) + A(T) * X))); //CONVERT X to XP
             // Abs keeps a negative ratio from producing NaN.
             RT = System.Math.Sqrt(System.Math.Abs(RT));
 

@@ -45,8 +45,7 @@ namespace Talrarel.Globals.Math
             G = ((D * P + C) * P + B) * P + A;
 
             // Result is G + E·S + F·S^1.5 + H·S², where G is the speed in pure water.
-            double SVEL = G + (E + F * SQRTS + H * S) * S;
-            return SVEL;
+            return G + (E + F * SQRTS + H * S) * S;
         }
     }
 
